@@ -286,7 +286,7 @@ namespace talnerex.SPS.MailServers
                         // written over that same file.
                         var buffer = GetMessageChars(downloadLocation);
 
-                        IList messageContent = new ArrayList();
+                        ArrayList messageContent = new ArrayList();
                         List<int> bufferLinesPositions = new List<int>();
                         ReadMessageContent(buffer, messageContent, bufferLinesPositions);
                         _isMSGProcessed = true;

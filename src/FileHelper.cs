@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 
 namespace talnerex.SPS.MailServers
@@ -19,6 +20,27 @@ namespace talnerex.SPS.MailServers
             var header = Helper.NeutralEncoding.GetBytes(messageContent);
             // Creates the file or overwrites it whole; nothing is appended.
             File.WriteAllBytes(filePath, header);
+        }
+
+        /// <summary>
+        /// Deletes the file if it is there; a failure to delete is ignored.
+        /// </summary>
+        /// <param name="filePath">The file path.</param>
+        public static void SafeDeleteFile(string filePath)
+        {
+            try
+            {
+                if (File.Exists(filePath))
+                {
+                    File.Delete(filePath);
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
         }
     }
 }
