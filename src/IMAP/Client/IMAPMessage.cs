@@ -22,6 +22,11 @@ namespace talnerex.SPS.MailServers.IMAP.Client
 
         public long Uid { get; set; }
 
+        /// <summary>
+        /// The whole mail as MailBee parsed it, kept once a nested mail or TNEF part needed it.
+        /// </summary>
+        public MailBee.Mime.MailMessage Message { get; set; }
+
         public bool MsgProcessed { get; set; }
 
         /// <summary>
