@@ -513,7 +513,8 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                                  (!string.IsNullOrEmpty(content.ContentFilename) && content.ContentDisposition.ToLower().Contains("inline"))))
                             {
                                 // If unsupported content type by Outlook (application/ms-tnef) => process as bodyParts
-                                if (content.ContentDisposition.ToLower().Contains("attachment") && content.ContentType.Contains("application/ms-tnef;"))
+                                // No ";" after the type: the header parsing has cut the parameters off.
+                                if (content.ContentDisposition.ToLower().Contains("attachment") && content.ContentType.Contains("application/ms-tnef"))
                                 {
                                     // When MailBee finds a TNEF attachment with this file name,
                                     // its inner files replace the winmail.dat part, and the method
