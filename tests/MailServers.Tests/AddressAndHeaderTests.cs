@@ -34,5 +34,23 @@ namespace MailServers.Tests
             Assert.Equal(new[] { "a@corp.com", "b@corp.com" }, list.Select(a => a.Address));
             Assert.Equal(new[] { "a@corp.com", "b@corp.com" }, list.Select(a => a.DisplayName));
         }
+
+        [Fact]
+        public void HeaderToString_ListsSetFieldsUnderEnglishLabels()
+        {
+            var header = new AttachmentMessageHeader { From = ": Ann <ann@corp.com>", To = " bob@corp.com", Subject = ":Hi ", ContentType = "text/plain" };
+            Assert.Equal("\r\n\r\n---------- Forwarded message ----------\r\nTo: bob@corp.com\r\nFrom: Ann <ann@corp.com>\r\nSubject: Hi\r\n\r\n",
+                header.ToString());
+            Assert.Equal("\r\n\r\n---------- Forwarded message ----------\r\n\r\n", new AttachmentMessageHeader().ToString());
+        }
+
+        [Fact]
+        public void HeaderIsEmpty_IgnoresCharsetDispositionAndFilename()
+        {
+            var header = new AttachmentMessageHeader { Charset = "utf-8", ContentDisposition = "attachment", Filename = "a.txt" };
+            Assert.True(header.IsEmpty);
+            header.ContentTransferEncoding = ": base64";
+            Assert.False(header.IsEmpty);
+        }
     }
 }
