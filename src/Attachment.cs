@@ -17,7 +17,7 @@ namespace talnerex.SPS.MailServers
     public class Attachment : ObjectBase, IAttachment
     {
         #region private properties
-        internal Message Message;
+        public Message Message { get; set; }
 
         private string _Name;
         private int _Size;

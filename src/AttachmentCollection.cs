@@ -67,11 +67,11 @@ namespace talnerex.SPS.MailServers
                     break;
                 }
 
-            // The new entry gets the collection URL, not the attachment's own URL built above.
+            // The new entry gets the attachment's own URL built above.
             if (replaceIndex != -1)
-                _Attachments[replaceIndex] = new Attachment(Url, name, 0, this.Connection);
+                _Attachments[replaceIndex] = new Attachment(url, name, 0, this.Connection);
             else
-                _Attachments.Add(new Attachment(Url, name, stream.CanSeek ? (int)stream.Length : 0, this.Connection));
+                _Attachments.Add(new Attachment(url, name, stream.CanSeek ? (int)stream.Length : 0, this.Connection));
         }
 
         #endregion
@@ -101,8 +101,8 @@ namespace talnerex.SPS.MailServers
         {
             try
             {
-                // Entries are appended without clearing, so calling Refresh twice lists each
-                // attachment twice.
+                // The list is cleared first, so calling Refresh twice lists each attachment once.
+                _Attachments.Clear();
                 foreach (PropertyContainer container in this.Methods.X_MS_EnumAtts(Url))
                     _Attachments.Add(new Attachment(container, this.Connection));
             }
