@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using ExchangeStandIn;
 using talnerex.SPS.MailServers;
 using talnerex.SPS.MailServers.EWS2010;
@@ -13,19 +11,8 @@ using MsgFile = MsgReader.Outlook.Storage.Message;
 
 namespace MailServers.Tests
 {
-    public class EwsAttachmentTests
+    public class EwsAttachmentTests : StandInTests
     {
-        private static ExchangeServer StartServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var server = new ExchangeServer("127.0.0.1", port);
-            server.Start();
-            return server;
-        }
-
         private static Ews2010Attachment ServerHeld(ExchangeServer server, string id)
         {
             var held = new AttachmentType { AttachmentId = new AttachmentIdType { Id = id } };
@@ -64,13 +51,10 @@ namespace MailServers.Tests
         [InlineData("&#x1;")]
         public void Download_OfServerHeldFile_WritesItsBytes(string rawName)
         {
-            using (ExchangeServer server = StartServer())
-            {
-                server.AddFileAttachment("f1", "report.pdf", "application/pdf", TestMails.Report);
-                server.NextEwsRawName = rawName;
-                Assert.False(Download(ServerHeld(server, "f1"), out byte[] content));
-                Assert.Equal(TestMails.Report, content);
-            }
+            Server.AddFileAttachment("f1", "report.pdf", "application/pdf", TestMails.Report);
+            Server.NextEwsRawName = rawName;
+            Assert.False(Download(ServerHeld(Server, "f1"), out byte[] content));
+            Assert.Equal(TestMails.Report, content);
         }
 
         [Fact]
@@ -78,23 +62,20 @@ namespace MailServers.Tests
         {
             var robot = GlobalConfigurationProvider.Instance.EMailRobotConfiguration;
             bool before = robot.StoreAttachedMailsAsMsg;
-            using (ExchangeServer server = StartServer())
+            Server.AddItemAttachment("m1", "Inner note", TestMails.Bytes(TestMails.Inner()));
+            try
             {
-                server.AddItemAttachment("m1", "Inner note", TestMails.Bytes(TestMails.Inner()));
-                try
-                {
-                    robot.StoreAttachedMailsAsMsg = true;
-                    Assert.True(Download(ServerHeld(server, "m1"), out byte[] msg));
-                    AssertInnerNoteMsg(msg);
+                robot.StoreAttachedMailsAsMsg = true;
+                Assert.True(Download(ServerHeld(Server, "m1"), out byte[] msg));
+                AssertInnerNoteMsg(msg);
 
-                    robot.StoreAttachedMailsAsMsg = false;
-                    var error = Assert.Throws<Exception>(() => ServerHeld(server, "m1").Download(Path.Combine(Path.GetTempPath(), "never-written.msg")));
-                    Assert.Equal("Unhandled Bug", error.Message);
-                }
-                finally
-                {
-                    robot.StoreAttachedMailsAsMsg = before;
-                }
+                robot.StoreAttachedMailsAsMsg = false;
+                var error = Assert.Throws<Exception>(() => ServerHeld(Server, "m1").Download(Path.Combine(Path.GetTempPath(), "never-written.msg")));
+                Assert.Equal("Unhandled Bug", error.Message);
+            }
+            finally
+            {
+                robot.StoreAttachedMailsAsMsg = before;
             }
         }
     }
