@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using talnerex.SPS.MailServers;
 using talnerex.SPS.MailServers.Exchange;
-using talnerex.SPS.Utility.GlobalConfiguration;
 using Xunit;
 
 namespace MailServers.Tests
@@ -40,21 +39,6 @@ namespace MailServers.Tests
             Item item = new Item(Mail, Connection);
             item.Attachments.Refresh();
             return item.Attachments.Cast<Attachment>().Single(a => a.Name == name);
-        }
-
-        private static T WithRobotSetting<T>(bool storeAsMsg, Func<T> action)
-        {
-            var robot = GlobalConfigurationProvider.Instance.EMailRobotConfiguration;
-            bool before = robot.StoreAttachedMailsAsMsg;
-            try
-            {
-                robot.StoreAttachedMailsAsMsg = storeAsMsg;
-                return action();
-            }
-            finally
-            {
-                robot.StoreAttachedMailsAsMsg = before;
-            }
         }
 
         [Fact]

@@ -3,7 +3,6 @@ using System.IO;
 using ExchangeStandIn;
 using talnerex.SPS.MailServers;
 using talnerex.SPS.MailServers.EWS2010;
-using talnerex.SPS.Utility.GlobalConfiguration;
 using Xunit;
 using AttachmentType = talnerex.SPS.MailServers.EWS2010.AttachmentType;
 using Ews2010Attachment = talnerex.SPS.MailServers.EWS2010.Attachment;
@@ -60,23 +59,14 @@ namespace MailServers.Tests
         [Fact]
         public void Download_OfServerHeldMail_GivesMsgWhenSettingIsOnAndThrowsWhenOff()
         {
-            var robot = GlobalConfigurationProvider.Instance.EMailRobotConfiguration;
-            bool before = robot.StoreAttachedMailsAsMsg;
             Server.AddItemAttachment("m1", "Inner note", TestMails.Bytes(TestMails.Inner()));
-            try
-            {
-                robot.StoreAttachedMailsAsMsg = true;
-                Assert.True(Download(ServerHeld(Server, "m1"), out byte[] msg));
-                AssertInnerNoteMsg(msg);
+            byte[] msg = null;
+            Assert.True(WithRobotSetting(true, () => Download(ServerHeld(Server, "m1"), out msg)));
+            AssertInnerNoteMsg(msg);
 
-                robot.StoreAttachedMailsAsMsg = false;
-                var error = Assert.Throws<Exception>(() => ServerHeld(Server, "m1").Download(Path.Combine(Path.GetTempPath(), "never-written.msg")));
-                Assert.Equal("Unhandled Bug", error.Message);
-            }
-            finally
-            {
-                robot.StoreAttachedMailsAsMsg = before;
-            }
+            var error = Assert.Throws<Exception>(() => WithRobotSetting(false,
+                () => ServerHeld(Server, "m1").Download(Path.Combine(Path.GetTempPath(), "never-written.msg"))));
+            Assert.Equal("Unhandled Bug", error.Message);
         }
     }
 }

@@ -10,6 +10,7 @@ using ExchangeStandIn;
 using talnerex.SPS.MailServers;
 using talnerex.SPS.MailServers.Exchange;
 using talnerex.SPS.MailServers.Exchange.WebDAV.Request;
+using talnerex.SPS.Utility.GlobalConfiguration;
 using Xunit;
 
 namespace MailServers.Tests
@@ -36,6 +37,24 @@ namespace MailServers.Tests
         public void Dispose()
         {
             Server.Dispose();
+        }
+
+        /// <summary>
+        /// Runs action with the process-wide robot setting set, then restores it.
+        /// </summary>
+        protected static T WithRobotSetting<T>(bool storeAsMsg, Func<T> action)
+        {
+            var robot = GlobalConfigurationProvider.Instance.EMailRobotConfiguration;
+            bool before = robot.StoreAttachedMailsAsMsg;
+            try
+            {
+                robot.StoreAttachedMailsAsMsg = storeAsMsg;
+                return action();
+            }
+            finally
+            {
+                robot.StoreAttachedMailsAsMsg = before;
+            }
         }
 
         protected byte[] Content(Item item)
