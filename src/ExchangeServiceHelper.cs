@@ -59,6 +59,8 @@ namespace talnerex.SPS.MailServers
 
                 // Get the response.
                 HttpWebResponse response = (HttpWebResponse)req.GetResponse();
+                // Closed at once so the logon frees its connection to the host; its cookies stay readable.
+                response.Close();
 
                 // Verify the response has the authentication cookies.
                 if (response.Cookies.Count < 1)

@@ -92,17 +92,20 @@ namespace MailServers.Tests
         }
 
         [Fact]
-        public void FormsLogon_CookieRidesOnTheRequestAndWrongPasswordIsRefused()
+        public void FormsLogon_RequestsInARowSucceedAndWrongPasswordIsRefused()
         {
             // The logon page is posted to the host's default port.
             using (ExchangeServer server = new ExchangeServer("127.0.5.5", 80) { User = "user", Password = "secret", FormsLogon = true })
             {
                 server.Start();
-                server.Put(Inbox + "/a.eml", new byte[] { 1, 2, 3 });
                 Credential credential = new Credential("user", "secret", AuthenticationType.Formbased);
                 Connection connection = new Connection("127.0.5.5", ConnectionProtocol.Default, credential);
 
-                Assert.Equal(new byte[] { 1, 2, 3 }, Content(new Item(Inbox + "/a.eml", connection)));
+                // Each request logs on first; a logon that kept its connection busy would stall the third.
+                Item item = new Item(Inbox + "/a.eml", connection);
+                item.SetContent(new MemoryStream(new byte[] { 1, 2, 3 }));
+                Assert.Equal(new byte[] { 1, 2, 3 }, Content(item));
+                Assert.Equal(new byte[] { 1, 2, 3 }, Content(item));
 
                 credential.AuthenticationType = AuthenticationType.Ntlm;
                 Assert.Throws<WebException>(() => Content(new Item(Inbox + "/a.eml", connection)));
