@@ -144,7 +144,7 @@ namespace talnerex.SPS.MailServers
             }
             // Missing size reads as 0, missing disposition and MIME type as empty strings, never
             // null.
-            _Size = Properties.TryGetProperty<int>("http://schemas.microsoft.com/mapi/proptag/x0E210003", out size) ? size.Value : 0;
+            _Size = Properties.TryGetProperty<int>("http://schemas.microsoft.com/mapi/proptag/x0E200003", out size) ? size.Value : 0;
             _ContentDisposition = Properties.TryGetProperty<string>("http://schemas.microsoft.com/mapi/proptag/x3716001e", out name) ? name.Value : "";
             _MimeType = Properties.TryGetProperty<string>("http://schemas.microsoft.com/mapi/proptag/x370e001f", out name) ? name.Value : "";
         }
@@ -162,6 +162,7 @@ namespace talnerex.SPS.MailServers
             // that refuse GET.
             bool sucess = false;
             Exception getException = null;
+            long start = outputStream.CanSeek ? outputStream.Position : 0;
             try
             {
                 //Try to download using GET method.
@@ -171,8 +172,10 @@ namespace talnerex.SPS.MailServers
             catch (Exception x0)
             {
                 getException = x0;
-                // A failed GET may already have written part of the data to outputStream before
-                // the fallback writes the rest.
+                // A failed GET may already have written part of the data; a seekable outputStream
+                // is cut back to where it started before the fallback writes the whole.
+                if (outputStream.CanSeek)
+                    outputStream.SetLength(start);
                 Trace.Write( string.Format("Exchange client download through WEVDAV - GET failed. Error message: {0}", x0.Message));
             }
 
@@ -211,18 +214,19 @@ namespace talnerex.SPS.MailServers
             ListToLoad.Add(PR_ATTACH_DATA_BIN_PROP);
 
             PropertyCollection Props = Methods.PropFind(Url, ListToLoad.ToArray());
-            // A missing or null property writes nothing and still counts as success, so Download
-            // can return with an empty stream.
+            // A missing or null property is a failure, so Download does not return with an empty
+            // stream.
             Props.TryGetProperty<byte[]>(PR_ATTACH_DATA_BIN_PROP, out Property<byte[]> ContentProp);
 
             if (ContentProp != null && ContentProp.Value != null)
             {
                 BinaryWriter bw = new BinaryWriter(outputStream);
                 bw.Write(ContentProp.Value);
-                // Closing the writer also closes outputStream, so the caller cannot use it
-                // afterwards.
-                bw.Close();
+                // Flushed, not closed: closing the writer would also close the caller's outputStream.
+                bw.Flush();
             }
+            else
+                throw new InvalidOperationException("The attachment's binary data property was not returned.");
         }
 
         /// <summary>
@@ -274,9 +278,11 @@ namespace talnerex.SPS.MailServers
                 // attachment picked the first time.
                 if (_MSGAttachment == null)
                 {
-                    FileStream fStream = new FileStream(downloadLocation, FileMode.Create, FileAccess.Write);
-                    Download(fStream);
-                    fStream.Close();
+                    using (FileStream fStream = new FileStream(downloadLocation, FileMode.Create, FileAccess.Write))
+                    {
+                        Download(fStream);
+                        fStream.Close();
+                    }
 
                     // The .eml is unpacked only once per instance; the flag is set before parsing
                     // so a repeat call does not add the inner attachments again.
@@ -337,8 +343,14 @@ namespace talnerex.SPS.MailServers
             if (Url.AbsolutePath.Trim().ToLower().EndsWith(".eml") && !_isMSGProcessed)
             {
                 string temp = System.IO.Path.GetTempFileName();
-                Download(temp);
-                File.Delete(temp);
+                try
+                {
+                    Download(temp);
+                }
+                finally
+                {
+                    File.Delete(temp);
+                }
             }
         }
 
@@ -352,12 +364,13 @@ namespace talnerex.SPS.MailServers
             // Encoding.Default is the system ANSI code page, so non-ASCII bytes depend on the
             // machine's settings.
             StreamReader streamReader = new StreamReader(downloadLocation, Encoding.Default);
-            // The array is sized in bytes; with a multi-byte default encoding fewer chars are read
-            // and the tail stays '\0'.
+            // The array is sized in bytes; with a multi-byte default encoding fewer chars are read,
+            // and it is cut to those.
             int streamSize = (int)streamReader.BaseStream.Length;
             char[] tmpCharArray = new char[streamSize];
-            streamReader.ReadBlock(tmpCharArray, 0, streamSize);
+            int read = streamReader.ReadBlock(tmpCharArray, 0, streamSize);
             streamReader.Close();
+            Array.Resize(ref tmpCharArray, read);
             return tmpCharArray;
         }
 
@@ -369,7 +382,9 @@ namespace talnerex.SPS.MailServers
         /// <param name="bufferLinesPositions"></param>
         private static void ReadMessageContent(char[] buffer, IList messageContent, List<int> bufferLinesPositions)
         {
-            // An empty buffer makes the first read throw IndexOutOfRangeException.
+            // An empty buffer holds no line.
+            if (buffer.Length == 0)
+                return;
             int i = 0;
             int lineFirstch = 0;
             do
@@ -399,11 +414,15 @@ namespace talnerex.SPS.MailServers
                     i = lineFirstch;
                     continue;
                 }
-                // Text after the last break is never added, so a message without a final line
-                // break loses its last line.
                 i++;
             }
             while (i < buffer.Length);
+            // Text after the last break is the last line of a message without a final line break.
+            if (lineFirstch < buffer.Length)
+            {
+                bufferLinesPositions.Add(lineFirstch);
+                messageContent.Add(new string(buffer, lineFirstch, buffer.Length - lineFirstch));
+            }
         }
         #endregion
     }

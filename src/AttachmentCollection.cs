@@ -51,8 +51,8 @@ namespace talnerex.SPS.MailServers
         private void AddInternal(string name, Stream stream)
         {
             int replaceIndex;
-            // The name is appended unescaped; a name with '/', '#' or '?' changes the target URL.
-            var url = new Uri(Url.AbsoluteUri + "/" + name);
+            // The name is appended escaped, so '/', '#' or '?' in it cannot change the target URL.
+            var url = new Uri(Url.AbsoluteUri + "/" + Uri.EscapeDataString(name));
 
             // Upload happens first; if Put throws, the local list is left unchanged.
             this.Methods.Put(url, stream);
@@ -69,7 +69,7 @@ namespace talnerex.SPS.MailServers
 
             // The new entry gets the attachment's own URL built above.
             if (replaceIndex != -1)
-                _Attachments[replaceIndex] = new Attachment(url, name, 0, this.Connection);
+                _Attachments[replaceIndex] = new Attachment(url, name, stream.CanSeek ? (int)stream.Length : 0, this.Connection);
             else
                 _Attachments.Add(new Attachment(url, name, stream.CanSeek ? (int)stream.Length : 0, this.Connection));
         }
@@ -108,10 +108,11 @@ namespace talnerex.SPS.MailServers
             }
             catch (Exception x0)
             {
-                // Errors are swallowed and logged only at debug level; a failed refresh leaves
-                // whatever was loaded before it failed.
+                // Errors are logged at debug level and rethrown, so the caller knows the list is
+                // empty or partial.
                 if (log.IsDebugEnabled)
                     log.DebugFormat("Refresh attachments failed because of error: {0}", x0.Message);
+                throw;
             }
         }
 

@@ -89,7 +89,7 @@ namespace talnerex.SPS.MailServers.Exchange
             /// 001f a Unicode string, 001e an 8-bit string, 000b a boolean, 0040 a time and 0102
             /// binary. A value read or written must match that type.
             /// </summary>
-            public const string Size = "http://schemas.microsoft.com/mapi/proptag/x0E210003";
+            public const string Size = "http://schemas.microsoft.com/mapi/proptag/x0E200003";
             public const string Filename = "http://schemas.microsoft.com/mapi/proptag/x3707001f";
             /// <summary>
             /// A second filename property, read as an alternative when Filename is absent.

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Text;
 using talnerex.SPS.MailServers;
 using talnerex.SPS.MailServers.Exchange;
@@ -56,11 +57,13 @@ namespace MailServers.Tests
             Assert.Equal("http://corp.com/logo.png", logo.ContentLocation);
             Assert.Equal("application/pdf", ((Attachment)attachments[attachments.Cast<Attachment>().ToList().FindIndex(a => a.Name == "report.pdf")]).MimeType);
 
-            attachments.Add("notes.txt", new MemoryStream(new byte[] { 5, 6 }));
+            // A name with URL characters is stored under that name.
+            attachments.Add("notes #2.txt", new MemoryStream(new byte[] { 5, 6 }));
             Assert.Equal(4, attachments.Count);
             Attachment notes = (Attachment)attachments[3];
-            Assert.Equal("notes.txt", notes.Name);
+            Assert.Equal("notes #2.txt", notes.Name);
             Assert.Equal(2, notes.Size);
+            Assert.Equal(2, Load("notes #2.txt").Size);
 
             // The added entry has its own URL: removing it leaves the item and the other attachments.
             attachments.Remove(notes);
@@ -71,6 +74,8 @@ namespace MailServers.Tests
             reloaded.Attachments.Refresh();
             Assert.Equal(attachments.Cast<Attachment>().Select(a => a.Name), reloaded.Attachments.Cast<Attachment>().Select(a => a.Name));
             Assert.Throws<InvalidOperationException>(() => attachments.Remove(notes));
+            // A failed listing is reported, not shown as an empty list.
+            Assert.Throws<WebException>(() => new Item("/exchange/user/Inbox/gone.eml", Connection).Attachments.Refresh());
         }
 
         [Theory]
@@ -81,7 +86,14 @@ namespace MailServers.Tests
             Server.FailAttachmentGet = failGet;
             MemoryStream content = new MemoryStream();
             Load("report.pdf").Download(content);
+            // The stream stays open for the caller.
+            Assert.Equal(Pdf.Length, content.Length);
             Assert.Equal(Pdf, content.ToArray());
+            if (failGet)
+            {
+                // An attached mail has no binary data property, so the GET error stands.
+                Assert.Throws<WebException>(() => Load("forward.eml").Download(new MemoryStream()));
+            }
         }
 
         [Fact]
