@@ -129,6 +129,17 @@ namespace MailServers.Tests
             }
         }
 
+        [Fact]
+        public void Process_TakesAnAttachedMailSectionWithoutLinesAsAnOrdinaryPart()
+        {
+            IMAPMessage message = Parse(Mixed("Outer",
+                "Content-Type: message/rfc822\nContent-Disposition: attachment; filename=\"empty.eml\"\n",
+                "Content-Type: text/plain\n\nouter text"));
+
+            Assert.Empty(Bytes(Single(message, "empty.eml")));
+            Assert.Equal("outer text" + NL, Encoding.UTF8.GetString(Bytes(Single(message, "Outer.txt"))));
+        }
+
         private static void Attribute(BinaryWriter writer, byte level, int tag, byte[] value)
         {
             writer.Write(level);
@@ -157,6 +168,19 @@ namespace MailServers.Tests
 
             Assert.DoesNotContain(message.Attachments, a => a.Name == "winmail.dat");
             Assert.Equal("inside tnef", Encoding.ASCII.GetString(Bytes(Single(message, "inner.txt"))));
+        }
+
+        [Fact]
+        public void Process_ReadsTheCharsetParameterInAnyCase()
+        {
+            var fetched = new IMAPMessage { Uid = 8, ContentType = "multipart/mixed; boundary=\"=_NextPart_1\"" };
+            var reply = new ArrayList { "* 1 FETCH (UID 8 BODY[] {200}", "Subject: Hi", "Content-Type: multipart/mixed; boundary=\"=_NextPart_1\"", "",
+                "--=_NextPart_1", "Content-Type: text/plain;Charset=utf-8", "Content-Transfer-Encoding: base64", "",
+                Convert.ToBase64String(Encoding.UTF8.GetBytes("Gr\u00fc\u00dfe")), "--=_NextPart_1--", ")", "A1 OK FETCH completed" };
+
+            IMAPMessage message = new MessageRFC822(new IMAP(), fetched, reply, false).Process();
+
+            Assert.Equal("Gr\u00fc\u00dfe", message.BodyParts.Single().TextData);
         }
 
         [Fact]

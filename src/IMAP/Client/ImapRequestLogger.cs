@@ -75,9 +75,8 @@ namespace talnerex.SPS.MailServers.IMAP.Client
 					{
 						if (timePrint)
 						{
-							// "hh" is a 12-hour clock with no AM/PM, so morning and evening times
-							// look the same.
-							writer.Write("{0:yyyy-MM-dd hh:mm:ss} ", DateTime.UtcNow);
+							// "HH" is a 24-hour clock, so morning and evening times differ.
+							writer.Write("{0:yyyy-MM-dd HH:mm:ss} ", DateTime.UtcNow);
 							timePrint = false;
 						}
 						writer.WriteLine(message);

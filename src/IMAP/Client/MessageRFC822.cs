@@ -391,7 +391,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                 // A nested message is handled here only if GetValue collected lines for it. A
                 // message/rfc822 section with no lines falls through to the ordinary decoding
                 // below.
-                if (_isMessageRFC822Section && _contentMessageRFC822.Count > 0)
+                if (_isMessageRFC822Section && _contentMessageRFC822 != null && _contentMessageRFC822.Count > 0)
                 {
                     // With this setting on, nested messages come from parsing the whole fetch
                     // through MailBee, not from the lines collected for this section. Each
@@ -538,7 +538,8 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                                 ((content.ContentType.Contains("text/plain")) ||
                                   (content.ContentType.Contains("text/html"))))
                             {
-                                content.TextData += encoder.GetString(content.BinaryData);
+                                // A missing or unknown charset falls back to iso-8859-1.
+                                content.TextData += (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
                                 content.BinaryData = null;
                             }
                         }
@@ -592,7 +593,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                                  content.ContentType.Contains("text/html")))
                             {
                                 // Convert to string using specified encoding
-                                string text = encoder.GetString(content.BinaryData);
+                                string text = (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
 
                                 // Convert back to bytes to discard encoding
                                 content.BinaryData = Encoding.GetEncoding("ISO-8859-1").GetBytes(text);
@@ -613,7 +614,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                             )
                            )
                         {
-                            content.TextData += encoder.GetString(content.BinaryData);
+                            content.TextData += (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
                             content.BinaryData = null;
                         }
                     }
@@ -1429,12 +1430,12 @@ namespace talnerex.SPS.MailServers.IMAP.Client
             {
                 const string charsetStart = "charset=";
 
-                int start = charsetData.IndexOf(charsetStart) + charsetStart.Length;
+                int start = charsetData.ToLower().IndexOf(charsetStart) + charsetStart.Length;
                 if (start > 0)
                 {
                     // The value runs up to the next ";" or, if there is none, to the end. For
-                    // example, "text/plain; charset=utf-8; x" gives "utf-8". The search is
-                    // case-sensitive, even though the test above is not.
+                    // example, "text/plain; Charset=utf-8; x" gives "utf-8"; the name is found
+                    // in any case.
                     int end = charsetData.IndexOf(";", start) - start;
                     if (end > 0)
                     {
