@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
 using MailBee.Mime;
 using MailBee.OutlookMsg;
 using talnerex.SPS.MailServers.EWS;
@@ -27,59 +28,64 @@ namespace talnerex.SPS.MailServers
         {
             MailMessage msg = new MailMessage();
             msg.LoadMessage(content);
-            Dictionary<string, string> iAttachements = new Dictionary<string, string>();
+            List<KeyValuePair<string, string>> iAttachements = new List<KeyValuePair<string, string>>();
             Dictionary<string, string> tmpSubjects = new Dictionary<string, string>();
-            foreach (MailBee.Mime.Attachment attachment in msg.Attachments)
-            {
-                // Only encapsulated messages are rewritten here; ordinary attachments stay in the
-                // message unchanged.
-                if (attachment.IsMessageInside)
-                {
-
-                    byte[] contentInSide = attachment.GetData();
-                    // Each nested message goes through a temporary file because the attachment
-                    // collection is refilled from file paths further down.
-                    string tmpFileName = Path.GetTempFileName();
-                    // Keyed by attachment file name, so two nested messages with the same file
-                    // name make Add throw.
-                    iAttachements.Add(attachment.Filename, tmpFileName);
-                    // Keyed by temp path, which is unique, and gives the display name the new
-                    // attachment gets: the inner subject plus ".msg".
-                    tmpSubjects.Add(tmpFileName, attachment.GetEncapsulatedMessage().Subject +".msg");
-                    // Recursion happens before the file is written, so the temp file holds the
-                    // fully processed inner message.
-                    byte[] cont = GetProcessedMsgAttachment(contentInSide);
-                    using (Stream messageSream = new FileStream(tmpFileName,FileMode.Create))
-                    {
-                        messageSream.Write(cont, 0, cont.Length);
-                        messageSream.Flush();
-                        messageSream.Close();
-                    }
-            }
-            }
-            // Swapping is done after the first loop, since removing and adding while enumerating
-            // msg.Attachments would change the collection under the enumerator.
-            foreach (KeyValuePair<string, string> pair in iAttachements)
-            {
-                msg.Attachments.Remove(pair.Key);
-                msg.Attachments.Add(pair.Value, tmpSubjects[pair.Value]);
-
-            }
-
             byte[] content1 = null;
-            using (Stream messageSream = new MemoryStream())
+            try
             {
-                // The stream must be a MemoryStream because ConvertStreamToArray casts to one.
-                MsgConvert.MailMessageToMsg(msg, messageSream);
-                content1 = (byte[])ConvertStreamToArray(messageSream);
-                
-            }
+                foreach (MailBee.Mime.Attachment attachment in msg.Attachments)
+                {
+                    // Only encapsulated messages are rewritten here; ordinary attachments stay in the
+                    // message unchanged.
+                    if (attachment.IsMessageInside)
+                    {
 
-            // Temp files can only go once the conversion above has read them back into the message
-            // file.
-            foreach (KeyValuePair<string, string> pair in iAttachements)
+                        byte[] contentInSide = attachment.GetData();
+                        // Each nested message goes through a temporary file because the attachment
+                        // collection is refilled from file paths further down.
+                        string tmpFileName = Path.GetTempFileName();
+                        // Pairs of attachment file name and temp path; two nested messages may share a
+                        // file name.
+                        iAttachements.Add(new KeyValuePair<string, string>(attachment.Filename, tmpFileName));
+                        // Keyed by temp path, which is unique, and gives the display name the new
+                        // attachment gets: the inner subject plus ".msg".
+                        tmpSubjects.Add(tmpFileName, attachment.GetEncapsulatedMessage().Subject +".msg");
+                        // Recursion happens before the file is written, so the temp file holds the
+                        // fully processed inner message.
+                        byte[] cont = GetProcessedMsgAttachment(contentInSide);
+                        using (Stream messageSream = new FileStream(tmpFileName,FileMode.Create))
+                        {
+                            messageSream.Write(cont, 0, cont.Length);
+                            messageSream.Flush();
+                            messageSream.Close();
+                        }
+                }
+                }
+                // Swapping is done after the first loop, since removing and adding while enumerating
+                // msg.Attachments would change the collection under the enumerator.
+                foreach (KeyValuePair<string, string> pair in iAttachements)
+                {
+                    msg.Attachments.Remove(pair.Key);
+                    msg.Attachments.Add(pair.Value, tmpSubjects[pair.Value]);
+
+                }
+
+                using (Stream messageSream = new MemoryStream())
+                {
+                    // The stream must be a MemoryStream because ConvertStreamToArray casts to one.
+                    MsgConvert.MailMessageToMsg(msg, messageSream);
+                    content1 = (byte[])ConvertStreamToArray(messageSream);
+                
+                }
+            }
+            finally
             {
-                FileHelper.SafeDeleteFile(pair.Value);
+                // Temp files can only go once the conversion above has read them back into the message
+                // file, or when any step fails.
+                foreach (KeyValuePair<string, string> pair in iAttachements)
+                {
+                    FileHelper.SafeDeleteFile(pair.Value);
+                }
             }
 
             return content1;
@@ -98,19 +104,19 @@ namespace talnerex.SPS.MailServers
                 StreamWriter writer = new StreamWriter(messageStream); 
                 writer.WriteLine("<html>");
                 writer.WriteLine(MsgAttachementProcessor.GetPageString("Subject") + ":");
-                writer.WriteLine(message.Subject);
+                writer.WriteLine(WebUtility.HtmlEncode(message.Subject));
                 writer.WriteLine("<br>");
                 writer.WriteLine(MsgAttachementProcessor.GetPageString("From") + ":");
-                writer.WriteLine(message.From.AsString);
+                writer.WriteLine(WebUtility.HtmlEncode(message.From.AsString));
                 writer.WriteLine("<br>");
                 writer.WriteLine(MsgAttachementProcessor.GetPageString("To") + ":");
-                writer.WriteLine(message.To.AsString);
+                writer.WriteLine(WebUtility.HtmlEncode(message.To.AsString));
                 writer.WriteLine("<br>");
                 // The Cc line is left out entirely when there are no Cc recipients.
                 if (message.Cc.Count > 0)
                 {
                     writer.WriteLine(MsgAttachementProcessor.GetPageString("Cc") + ":");
-                    writer.WriteLine(message.Cc.AsString);
+                    writer.WriteLine(WebUtility.HtmlEncode(message.Cc.AsString));
                     writer.WriteLine("<br>");
                 }
                 writer.WriteLine(MsgAttachementProcessor.GetPageString("Date") + ":");
@@ -122,7 +128,7 @@ namespace talnerex.SPS.MailServers
                     writer.WriteLine(message.BodyHtmlText);
                 }else
                 {
-                    writer.WriteLine(message.BodyPlainText);
+                    writer.WriteLine(WebUtility.HtmlEncode(message.BodyPlainText));
                     
                 }
                 writer.WriteLine("</html>");
@@ -185,7 +191,7 @@ namespace talnerex.SPS.MailServers
                     {
                         name = mail.Subject + ".html";
                         data = MailMessageToHtml(mail);
-                        attachemenList.AddRange(GetAttachmentsFromMessage(content, isExchange2007, exchangeBinding));
+                        attachemenList.AddRange(GetAttachmentsFromMessage(mail, false, isExchange2007, exchangeBinding));
                     }
                     else
                     {
@@ -233,7 +239,7 @@ namespace talnerex.SPS.MailServers
                     {
                         name = mail.Subject + ".html";
                         data = MailMessageToHtml(mail);
-                        attachemenList.AddRange(GetAttachmentsFromMessage(content, service));
+                        attachemenList.AddRange(GetAttachmentsFromMessage(mail, false, service));
                     }
                 }
                 var att = new ManagedEws.Attachment(name, data, at.ContentType, at.ContentID, at.ContentLocation, service);
@@ -290,7 +296,7 @@ namespace talnerex.SPS.MailServers
                     var mail = at.GetEncapsulatedMessage();
                     name = mail.Subject + ".html";
                     data = MailMessageToHtml(mail);
-                    attachemenList.AddRange(GetAttachmentsFromMessage(contenta, isExchange2007, exchangeBinding));
+                    attachemenList.AddRange(GetAttachmentsFromMessage(mail, false, isExchange2007, exchangeBinding));
 
                 }
                 if (isExchange2007)
@@ -386,6 +392,8 @@ namespace talnerex.SPS.MailServers
                     request.AttachmentShape = resp;
                     EWS2010.GetAttachmentResponseType getAttachmentResponse = exchangeServiceBinding.GetAttachment(request);
                     EWS2010.AttachmentInfoResponseMessageType attResp = (EWS2010.AttachmentInfoResponseMessageType)getAttachmentResponse.ResponseMessages.Items[0];
+                    if (attResp.ResponseClass == EWS2010.ResponseClassType.Error)
+                        throw new Exception(attResp.MessageText);
 
                     if ((getAttachmentResponse.ResponseMessages.Items != null) && (getAttachmentResponse.ResponseMessages.Items.Length != 0))
                     {
@@ -426,7 +434,7 @@ namespace talnerex.SPS.MailServers
             foreach (var attachment in attachments)
             {
                 // Attachments of any other type come out as null from the cast and take the else
-                // branch.
+                // branch, which keeps them as they are.
                 var exAttachment = attachment as talnerex.SPS.MailServers.ManagedEws.Attachment;
                 if (exAttachment?.EwsAttachment != null)
                 {
@@ -449,7 +457,7 @@ namespace talnerex.SPS.MailServers
                 }
                 else
                 {
-                    res.Add(exAttachment);
+                    res.Add(attachment);
                 }
             }
             return res;

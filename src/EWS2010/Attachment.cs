@@ -103,6 +103,9 @@ namespace talnerex.SPS.MailServers.EWS2010
                     // Only the first response message and its first attachment are read, matching
                     // the single id in the request.
                     var att = (AttachmentInfoResponseMessageType) response.ResponseMessages.Items[0];
+                    // An error message holds no attachment; the server's reason is thrown instead.
+                    if (att.ResponseClass == ResponseClassType.Error)
+                        throw new Exception(att.MessageText);
                     if (att.Attachments[0] is FileAttachmentType)
                     {
                         content = ((FileAttachmentType) att.Attachments[0]).Content;

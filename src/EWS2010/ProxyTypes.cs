@@ -65,9 +65,22 @@ namespace talnerex.SPS.MailServers.EWS2010
     [XmlType(Namespace = EwsNamespaces.Messages)]
     public class AttachmentInfoResponseMessageType
     {
+        [XmlAttribute]
+        public ResponseClassType ResponseClass { get; set; }
+
+        public string MessageText { get; set; }
+
         [XmlArrayItem("FileAttachment", typeof(FileAttachmentType), Namespace = EwsNamespaces.Types)]
         [XmlArrayItem("ItemAttachment", typeof(ItemAttachmentType), Namespace = EwsNamespaces.Types)]
         public AttachmentType[] Attachments { get; set; }
+    }
+
+    [XmlType(Namespace = EwsNamespaces.Types)]
+    public enum ResponseClassType
+    {
+        Success,
+        Warning,
+        Error
     }
 
     [XmlType(Namespace = EwsNamespaces.Types)]

@@ -81,6 +81,8 @@ namespace talnerex.SPS.MailServers.ManagedEws
                     var exAttachment = EwsAttachment as ItemAttachment;
                     if (exAttachment != null)
                     {
+                        // As for a file, the attached item is fetched from the server only here.
+                        exAttachment.Load();
                         MSExchangeItem mail = exAttachment.Item;
                         if (mail is EmailMessage)
                         {

@@ -122,6 +122,18 @@ namespace MailServers.Tests
         }
 
         [Fact]
+        public void GetProcessedMsgAttachment_KeepsAttachedMailsOfTheSameFileName()
+        {
+            string second = "\r\n--out\r\nContent-Type: message/rfc822\r\nContent-Disposition: attachment; filename=\"mail.eml\"\r\n\r\n"
+                + TestMails.Inner().Replace("Inner note", "Second note") + "\r\n--out--\r\n";
+            byte[] msg = MsgAttachementProcessor.GetProcessedMsgAttachment(TestMails.Bytes(TestMails.Outer("Two", TestMails.Inner()).Replace("\r\n--out--\r\n", second)));
+            using (MsgFile outer = TestMails.ReadMsg(msg))
+            {
+                Assert.Equal(new[] { "report.pdf", "Inner note.msg", "Second note.msg" }, TestMails.Files(outer).Select(f => f.FileName));
+            }
+        }
+
+        [Fact]
         public void GetProcessedMsgAttachment_TurnsMailsNestedTwoDeepIntoMsgFiles()
         {
             string middle = TestMails.Outer("Middle", TestMails.Inner(), "mid");
@@ -153,17 +165,17 @@ namespace MailServers.Tests
         }
 
         /// <summary>
-        /// The attached mail's summary comes twice: once from its own expansion, once in its place.
+        /// The attached mail's files come first, then its summary once, in its place.
         /// </summary>
         [Theory]
         [MemberData(nameof(Kinds))]
         public void GetAttachmentsFromMessage_HtmlMode_GivesTheAttachedMailAsSummaryAndItsFiles(string kind)
         {
             List<IAttachment> attachments = Expand(kind, false);
-            Assert.Equal(new[] { "report.pdf", "Inner note.html", "data.csv", "Inner note.html" }, attachments.Select(a => a.Name));
-            Assert.Equal(TestMails.Csv, TestMails.Download(attachments[2]));
-            Assert.Equal("text/csv", attachments[2].MimeType);
-            string summary = Encoding.UTF8.GetString(TestMails.Download(attachments[3]));
+            Assert.Equal(new[] { "report.pdf", "data.csv", "Inner note.html" }, attachments.Select(a => a.Name));
+            Assert.Equal(TestMails.Csv, TestMails.Download(attachments[1]));
+            Assert.Equal("text/csv", attachments[1].MimeType);
+            string summary = Encoding.UTF8.GetString(TestMails.Download(attachments[2]));
             Assert.Contains("Inner note", summary);
             Assert.Contains("Inner body", summary);
         }
@@ -191,7 +203,7 @@ namespace MailServers.Tests
         {
             IList<IAttachment> attachments = MsgAttachementProcessor.GetAttachmentsFromMessage(
                 TestMails.Bytes(TestMails.Outer("Quarterly report", TestMails.Inner())), new ExchangeService());
-            Assert.Equal(new[] { "Quarterly report.html", "report.pdf", "Inner note.html", "data.csv", "Inner note.html" }, attachments.Select(a => a.Name));
+            Assert.Equal(new[] { "Quarterly report.html", "report.pdf", "data.csv", "Inner note.html" }, attachments.Select(a => a.Name));
             Assert.Null(attachments[0].MimeType);
 
             string outer = Encoding.UTF8.GetString(TestMails.Download(attachments[0]));
@@ -202,7 +214,7 @@ namespace MailServers.Tests
             }
             Assert.DoesNotContain("Outer text", outer);
 
-            string inner = Encoding.UTF8.GetString(TestMails.Download(attachments[4]));
+            string inner = Encoding.UTF8.GetString(TestMails.Download(attachments[3]));
             Assert.Contains("Inner body", inner);
             Assert.DoesNotContain("Cc:", inner);
         }
