@@ -486,6 +486,8 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                     }
 
                     Encoding encoder = IMAP.GetEncoding(charset);
+                    // Base64 and binary text in a missing or unknown charset falls back to iso-8859-1.
+                    Encoding textEncoder = encoder ?? Encoding.GetEncoding("iso-8859-1");
                     if (_imap != null)
                     {
                         _imap.Log(IMAPBase.LogTypeEnum.INFO, string.Format("Message charset: {0}", charset));
@@ -538,8 +540,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                                 ((content.ContentType.Contains("text/plain")) ||
                                   (content.ContentType.Contains("text/html"))))
                             {
-                                // A missing or unknown charset falls back to iso-8859-1.
-                                content.TextData += (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
+                                content.TextData += textEncoder.GetString(content.BinaryData);
                                 content.BinaryData = null;
                             }
                         }
@@ -593,7 +594,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                                  content.ContentType.Contains("text/html")))
                             {
                                 // Convert to string using specified encoding
-                                string text = (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
+                                string text = textEncoder.GetString(content.BinaryData);
 
                                 // Convert back to bytes to discard encoding
                                 content.BinaryData = Encoding.GetEncoding("ISO-8859-1").GetBytes(text);
@@ -614,7 +615,7 @@ namespace talnerex.SPS.MailServers.IMAP.Client
                             )
                            )
                         {
-                            content.TextData += (encoder ?? Encoding.GetEncoding("iso-8859-1")).GetString(content.BinaryData);
+                            content.TextData += textEncoder.GetString(content.BinaryData);
                             content.BinaryData = null;
                         }
                     }
